@@ -1,0 +1,54 @@
+using System;
+using Sage.Install.Sparrow.Libraries;
+
+namespace Sage.Install.Sparrow.CoreObjects
+{
+    public sealed class ExternalActionManager
+    {
+        private static ACTION_TYPES at;
+
+        public ExternalActionManager()
+        {
+        }
+
+        public static bool LaunchExternalActions(Patch inPatch, Logger inLogger, tsRegistryAnalyzer inReg)
+        {
+            bool bResult;
+            MachineConfigurationAnalyzer anlyzr;
+            
+            bResult = true;
+            anlyzr = new MachineConfigurationAnalyzer();
+            inLogger.AddLogEntry("Entering LaunchExternalActions", ENTRY_TYPE.STANDARD_MESSAGE);
+
+            try
+            {
+                foreach( Product p in inPatch.Products )
+                {
+                    foreach( ExternalAction a in p.ExternalActions )
+                    {
+                        if(anlyzr.IsMachineInAValidConfiguration(a.AppliesToConfigurations))
+                        {
+                            inLogger.AddLogEntry("Current External Action: " + a.Name, ENTRY_TYPE.STANDARD_MESSAGE);
+                            switch(a.ActionType)
+                            {
+                                case ACTION_TYPES.LAUNCH_EXE:
+                                    inLogger.AddLogEntry("Launching EXE", ENTRY_TYPE.STANDARD_MESSAGE);
+                                    bResult &= StdLib.LaunchFile(StrMan.ExpVar(a.File), a.Flags, a.Wait);
+                                    inLogger.AddLogEntry(a.Name + " launched successfully", ENTRY_TYPE.STANDARD_MESSAGE);
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }//if(anlyzr.IsMachineInAValidConfiguration(a.AppliesToConfigurations))
+                    }
+                }
+            }
+            catch(Exception)
+            {
+                bResult = false;
+            }
+
+            return bResult;
+        }
+    }//public sealed class ExternalActionManager
+}
