@@ -60,6 +60,12 @@ namespace Sage.Install.Sparrow.CoreObjects
 
 		#region Log entry functions
 
+		public DialogResult AddLogEntry(string Message)
+		{
+			//creates a standard message entry that is not shown to the user
+			return AddLogEntry(Message, ENTRY_TYPE.STANDARD_MESSAGE);
+		}
+
 		public DialogResult AddLogEntry(string Message, ENTRY_TYPE EntryType)
 		{
 			//creates a log entry with the message and entry type passed in
@@ -166,6 +172,8 @@ namespace Sage.Install.Sparrow.CoreObjects
 				TextReader tr = new StreamReader(sFQTempFile);
 				TextWriter tw2 = new StreamWriter(FQFile);
 
+				sLine = tr.ReadLine();
+				tw2.WriteLine(sLine);
 				tw2.WriteLine("<?xml-stylesheet type=\"text/xsl\" href=\"PatchLog.xsl\"?>");
 				while ((sLine = tr.ReadLine()) != null)
 				{

@@ -11,12 +11,6 @@ using Sage.Install.Sparrow.Libraries;
 
 namespace Sage.Install.Sparrow.CoreObjects
 {
-	public enum PF_SOURCE_TYPE
-	{
-		FILESYSTEM,
-		EMBEDDED		
-	}
-
 	/*CLASS PatchFile*/
 	[Serializable()]
 	public class PatchFile

@@ -191,8 +191,8 @@ namespace Sage.Install.Sparrow
 
 				if(patch != null)
 				{
-					logger.GetNewXMLLogName(patch, StrMan.ExpVar(patch.PatchBackupFolder + "\\..\\"));
-					logger.WriteXML(patch, StrMan.ExpVar(patch.PatchBackupFolder + "\\..\\TempLog.xml"));
+					logger.GetNewXMLLogName(patch, StrMan.ExpVar(patch.PatchLocalLocation));
+					logger.WriteXML(patch, System.IO.Path.Combine(StrMan.ExpVar(patch.PatchLocalLocation), "TempLog.xml"));
 				}
 			}	
 
@@ -318,7 +318,7 @@ namespace Sage.Install.Sparrow
 			{			
 				// Write out the patch xml log...
 
-				strNewXMLLogPath = logger.GetNewXMLLogName(patch, StrMan.ExpVar(patch.PatchBackupFolder + "\\..\\"));
+				strNewXMLLogPath = logger.GetNewXMLLogName(patch, StrMan.ExpVar(patch.PatchLocalLocation));
 				logger.WriteXML (patch, strNewXMLLogPath);
 
 				if(inStatus == UPDATE_STATUS.update_not_needed)
@@ -1481,8 +1481,6 @@ namespace Sage.Install.Sparrow
 		{
 			try
 			{
-				Publish depObj = new Publish();
-
 				foreach (Product product in patch.Products) 
 				{
 					if(product.Found)
@@ -1495,7 +1493,7 @@ namespace Sage.Install.Sparrow
 							{
 								progressForm.IncrementProgress (Sage.Install.Sparrow.Resources.Progress.STAGE_INSTALLING_GAC_FILES, string.Format(Sage.Install.Sparrow.Resources.Progress.ACTION_INSTALLING_GAC_FILE, file.Target()));
 								logger.AddLogEntry("Installing file in GAC: " + file.Target());
-								depObj.GacInstall (StrMan.ExpVar(file.Target()));
+								new Publish().GacInstall (StrMan.ExpVar(file.Target()));
 							}
 						}
 					}
@@ -1516,8 +1514,6 @@ namespace Sage.Install.Sparrow
 		{
 			try
 			{
-				Publish depObj = new Publish();
-
 				foreach (Product product in patch.Products) 
 				{
 					if(product.Found)
@@ -1533,7 +1529,7 @@ namespace Sage.Install.Sparrow
 
 								try
 								{								
-									depObj.RegisterAssembly (StrMan.ExpVar(file.Target()));
+									new Publish().RegisterAssembly (StrMan.ExpVar(file.Target()));
 								}
 								catch(Exception ex)
 								{

@@ -25,6 +25,10 @@ namespace Sage.Install.Sparrow.Libraries
 			{
 				sPath = sPath.Substring(6) + @"\";
 			}
+			else if(sPath.ToLower().StartsWith("file:/"))
+			{
+				sPath = sPath.Substring(5) + "/";
+			}
 
 			return sPath;
 		}
