@@ -147,7 +147,7 @@ namespace Sage.Install.Sparrow
 								UpdateProductManifestXML();
 
 								currentStage = PATCH_STAGE.WRITING_MANIFESTTXT;
-								string strMANIFESTLocation = System.IO.Path.Combine(StrMan.ExpVar("[tsofficedirectory]"), "Documents");
+								string strMANIFESTLocation = System.IO.Path.Combine(StrMan.ExpVar("[TSOfficeDirectory]"), "Documents");
 								if(System.IO.Directory.Exists(strMANIFESTLocation))
 									WriteManifestTXT(strMANIFESTLocation);
 								else
@@ -229,6 +229,7 @@ namespace Sage.Install.Sparrow
 				}
 
 				patch = Patch.LoadXML (xmlPath);			
+				_oMCA = new MachineConfigurationAnalyzer(patch.AppliesToConfigurations);
 		
 				ReadRegistryValues();
 												
@@ -1255,7 +1256,7 @@ namespace Sage.Install.Sparrow
 								strSourceFile =  StrMan.ExpVar(file.Source());
 							else
 							{
-								strSourceFile =  StrMan.ExpVar(file.SourceFolder) + @"\" + this.CountryCode + @"\" +  file.SourceFile;
+								strSourceFile =  Path.Combine(Path.Combine(StrMan.ExpVar(file.SourceFolder), this.CountryCode.ToString()), file.SourceFile);
 
 								if(File.Exists(strSourceFile) == false)
 									strSourceFile =  StrMan.ExpVar(file.Source());
@@ -1368,7 +1369,7 @@ namespace Sage.Install.Sparrow
 										if(this.CountryCode == COUNTRY_CODE.en_us || file.IsCountrySpecific == false)
 											dtFileSource_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(file.Source()));
 										else
-											dtFileSource_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(StrMan.ExpVar(file.SourceFolder) + "\\" + this.CountryCode + "\\" + file.SourceFile));
+											dtFileSource_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(Path.Combine(Path.Combine(StrMan.ExpVar(file.SourceFolder), this.CountryCode.ToString()), file.SourceFile)));
 
 										dtFileTarget_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(file.Target()));
 
@@ -1400,7 +1401,7 @@ namespace Sage.Install.Sparrow
 												strSourceFile = StrMan.ExpVar(file.Source());
 											else
 											{
-												strSourceFile = StrMan.ExpVar(file.SourceFolder) + "\\" + this.CountryCode + "\\" + file.SourceFile;
+												strSourceFile = Path.Combine(Path.Combine(StrMan.ExpVar(file.SourceFolder), this.CountryCode.ToString()), file.SourceFile);
 
 												if(File.Exists(strSourceFile) == false)
 													strSourceFile = StrMan.ExpVar(file.Source());

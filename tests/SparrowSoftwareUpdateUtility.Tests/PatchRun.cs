@@ -3,21 +3,31 @@ using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Xml;
 using Microsoft.CSharp;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Sage.Install.Sparrow.Tests
 {
 	/// <summary>
-	/// A folder holding a copy of the utility, its PatchManifest.xml, an installed product
-	/// (App) and the update's sources (Source); runs the utility as a user starts it.
+	/// A folder holding a copy of the utility with its PatchManifest.xml, an installed product
+	/// (App/Lib.dll 1.5.0.0, its KeyFile) and the update's sources (Source/Lib.dll 2.0.0.0);
+	/// runs the utility as a user starts it.
 	/// </summary>
 	public sealed class PatchRun
 	{
+		private static byte[] _oldLib;
+		private static byte[] _newLib;
+
 		public readonly string Root;
 		public readonly string App;
 		public readonly string Source;
 		public readonly string PatchFolder;
+		public readonly string StubLog;
+		public string Accounting;
 
 		public PatchRun()
 		{
@@ -25,37 +35,105 @@ namespace Sage.Install.Sparrow.Tests
 			App = Path.Combine(Root, "App");
 			Source = Path.Combine(Root, "Source");
 			PatchFolder = Path.Combine(Root, "Patch");
+			StubLog = Path.Combine(Root, "stubs.log");
 			Directory.CreateDirectory(App);
 			Directory.CreateDirectory(Source);
 			string sBin = AppDomain.CurrentDomain.BaseDirectory;
 			foreach (string sFile in Directory.GetFiles(sBin))
 				if (!Path.GetFileName(sFile).StartsWith("xunit") && !Path.GetFileName(sFile).StartsWith("Microsoft.TestPlatform"))
 					File.Copy(sFile, Path.Combine(Root, Path.GetFileName(sFile)));
+
+			if (_oldLib == null)
+			{
+				_oldLib = Assembly("1.5.0.0");
+				_newLib = Assembly("2.0.0.0");
+			}
+			File.WriteAllBytes(Path.Combine(App, "Lib.dll"), _oldLib);
+			File.WriteAllBytes(Path.Combine(Source, "Lib.dll"), _newLib);
 		}
 
-		/// <summary>Writes PatchManifest.xml beside the exe; {Root} stands for this folder.</summary>
-		public void Manifest(string sXml)
+		/// <summary>
+		/// Writes PatchManifest.xml beside the exe: product TP with the version-gated Lib.dll and sFiles;
+		/// {Root}, {App} and {Source} stand for those folders.
+		/// </summary>
+		public void Manifest(string sFiles, string sAttributes = "", string sPatchXml = "", string sProductXml = "", string sKeyFile = "{App}/Lib.dll")
 		{
-			File.WriteAllText(Path.Combine(Root, "PatchManifest.xml"), sXml.Replace("{Root}", Root));
+			string sXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
+				+ "<Patch Name=\"Test Patch\" PatchVersion=\"9.5.1\" PatchSuiteBuild=\"100\" AppliesTo=\"Test Product\" PatchLocalLocation=\"{Root}/Patch\" " + sAttributes + ">" + sPatchXml
+				+ "<Products><Product Name=\"TP\" ProductManifestVersion=\"9.5.1\" KeyFile=\"" + sKeyFile + "\"><Files>"
+				+ LocalFile("Lib.dll", "Backup=\"true\" BackupFolder=\"TP\" MinVersion=\"1.0.0.0\" MaxVersion=\"1.9.0.0\"")
+				+ sFiles + "</Files>" + sProductXml + "</Product></Products></Patch>";
+			File.WriteAllText(Path.Combine(Root, "PatchManifest.xml"), sXml.Replace("{App}", App).Replace("{Source}", Source).Replace("{Root}", Root));
 		}
 
-		/// <summary>Compiles an assembly whose file version is sVersion into sFolder.</summary>
-		public static string Assembly(string sFolder, string sName, string sVersion)
+		/// <summary>A LOCAL File from {Source} to {App}, or to the TargetFolder in sAttributes.</summary>
+		public static string LocalFile(string sName, string sAttributes)
+		{
+			if (!sAttributes.Contains("TargetFolder="))
+				sAttributes += " TargetFolder=\"{App}\"";
+			if (!sAttributes.Contains("BackupFolder="))
+				sAttributes += " BackupFolder=\"TP\"";
+			return "<File SourceFile=\"" + sName + "\" SourceFolder=\"{Source}\" TargetFile=\"" + sName + "\" " + sAttributes + "><SourceType>LOCAL</SourceType></File>";
+		}
+
+		/// <summary>Writes the file with an old modification time, as an installed file.</summary>
+		public static void Installed(string sFile, string sText)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(sFile));
+			File.WriteAllText(sFile, sText);
+			File.SetLastWriteTime(sFile, DateTime.Now.AddDays(-10));
+		}
+
+		private static byte[] Assembly(string sVersion)
 		{
 			CompilerParameters parameters = new CompilerParameters();
-			parameters.OutputAssembly = Path.Combine(sFolder, sName);
+			parameters.OutputAssembly = Path.Combine(Path.GetTempPath(), "sparrow-lib-" + Guid.NewGuid().ToString("N") + ".dll");
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
 				"[assembly: System.Reflection.AssemblyFileVersion(\"" + sVersion + "\")] class C {}");
-			Xunit.Assert.Empty(results.Errors);
-			return parameters.OutputAssembly;
+			Assert.Empty(results.Errors);
+			byte[] bytes = File.ReadAllBytes(parameters.OutputAssembly);
+			File.Delete(parameters.OutputAssembly);
+			return bytes;
 		}
 
-		/// <summary>Starts `mono SparrowSoftwareUpdateUtility.exe sArgs` and waits for it.</summary>
+		/// <summary>A key of HKEY_LOCAL_MACHINE in the run's own Mono registry (MONO_REGISTRY_PATH).</summary>
+		public void Registry(string sSubKey, params string[] nameValues)
+		{
+			string sDir = Path.Combine(Root, "Registry/LocalMachine/" + sSubKey.Replace('\\', '/').ToLower());
+			Directory.CreateDirectory(sDir);
+			string sXml = "<values>\n";
+			for (int i = 0; i < nameValues.Length; i += 2)
+				sXml += "<value name=\"" + SecurityElement.Escape(nameValues[i]) + "\" type=\"string\">" + SecurityElement.Escape(nameValues[i + 1]) + "</value>\n";
+			File.WriteAllText(Path.Combine(sDir, "values.xml"), sXml + "</values>\n");
+		}
+
+		public string RegistryValues(string sSubKey)
+		{
+			string sFile = Path.Combine(Root, "Registry/LocalMachine/" + sSubKey.Replace('\\', '/').ToLower() + "/values.xml");
+			return File.Exists(sFile) ? File.ReadAllText(sFile) : null;
+		}
+
+		/// <summary>Registers a Timberline accounting server: {Root}/Acc (with Wininst), {Root}/TSO/Shared.</summary>
+		public void AccountingServer()
+		{
+			Accounting = Path.Combine(Root, "Acc");
+			Directory.CreateDirectory(Path.Combine(Accounting, "Wininst"));
+			Directory.CreateDirectory(Path.Combine(Root, "TSO/Shared"));
+			Directory.CreateDirectory(Path.Combine(Root, "TSO/System"));
+			Registry(@"Software\Timberline\General", "Shared Directory", Path.Combine(Root, "TSO/Shared"), "System Directory", Path.Combine(Root, "TSO/System"));
+			Registry(@"Software\Timberline\OfficeInstalls\Accounting", "CurrentVersion", "9.5");
+			Registry(@"Software\Timberline\OfficeInstalls\Accounting\9.5", "InstallPath", Accounting, "InstallType", "SERVER");
+		}
+
+		/// <summary>Starts `mono SparrowSoftwareUpdateUtility.exe sArgs` as the README does and waits for it.</summary>
 		public int Start(string sArgs)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("mono", "SparrowSoftwareUpdateUtility.exe " + sArgs);
 			info.WorkingDirectory = Root;
 			info.UseShellExecute = false;
+			info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Root, "Registry");
+			info.EnvironmentVariables["STUB_LOG"] = StubLog;
+			info.EnvironmentVariables["PATH"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH");
 			using (Process process = Process.Start(info))
 			{
 				if (!process.WaitForExit(180000))
@@ -67,18 +145,27 @@ namespace Sage.Install.Sparrow.Tests
 			}
 		}
 
-		/// <summary>The XML log the run wrote into the patch folder.</summary>
-		public XmlDocument Log()
+		/// <summary>The messages of the XML log that the run wrote into the patch folder.</summary>
+		public string Log()
 		{
-			string sLog = Directory.GetFiles(PatchFolder, "*.xml").Single(f => Path.GetFileName(f) != "PatchManifest.xml" && Path.GetFileName(f) != "TempLog.xml");
+			string sLog = Directory.GetFiles(PatchFolder, "Test Patch *.xml").Single();
 			XmlDocument doc = new XmlDocument();
 			doc.Load(sLog);
-			return doc;
+			return string.Join("\n", doc.SelectNodes("/PatchLog/LogEntries/LogEntry/Message").Cast<XmlNode>().Select(n => n.InnerText));
 		}
 
-		public string LogText()
+		/// <summary>Asserts the run went through to the external actions with no exception.</summary>
+		public string Succeeded()
 		{
-			return string.Join("\n", Log().SelectNodes("/PatchLog/LogEntries/LogEntry/Message").Cast<XmlNode>().Select(n => n.InnerText));
+			string sLog = Log();
+			Assert.Contains("STAGE STARTED: LAUNCHING_EXTERNAL_ACTIONS", sLog);
+			Assert.DoesNotContain("EXCEPTION", sLog);
+			return sLog;
+		}
+
+		public string Text(string sRelative)
+		{
+			return File.ReadAllText(Path.Combine(Root, sRelative));
 		}
 	}
 }

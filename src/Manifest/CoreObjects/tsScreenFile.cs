@@ -189,7 +189,7 @@ namespace Sage.Install.Sparrow.CoreObjects
 				IntPtr iNumberOfUsers = new IntPtr(0);
 				IntPtr iActivationCode = new IntPtr(0);
 
-				if(-1 == TSD_GetOldActivation(sAppAbbreviation, this.AccountingPath + "\\screen", sRegistrationName, out iNumberOfUsers, out iActivationCode))
+				if(-1 == TSD_GetOldActivation(sAppAbbreviation, Path.Combine(this.AccountingPath, "screen"), sRegistrationName, out iNumberOfUsers, out iActivationCode))
 				{
 					return false;
 				}

@@ -35,13 +35,13 @@ namespace Sage.Install.Sparrow.Libraries
 
 		public static string CommonProgramFilesPath()
 		{
-			string sPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\";
+			string sPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + Path.DirectorySeparatorChar;
 			return sPath;
 		}
 
 		public static string WindowsPath()
 		{
-			string sPath = Environment.GetEnvironmentVariable(@"windir") + @"\";
+			string sPath = Environment.GetEnvironmentVariable(@"windir") + Path.DirectorySeparatorChar;
 			return sPath;
 		}
 
@@ -94,7 +94,7 @@ namespace Sage.Install.Sparrow.Libraries
 
 		public static string GetProductManifestPath()
 		{
-			string sPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Sage\\ProductManifest.xml");
+			string sPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Path.Combine("Sage", "ProductManifest.xml"));
 
 			return System.IO.File.Exists(sPath) ? sPath : ""; 
 		}

@@ -267,7 +267,7 @@ namespace Sage.Install.Sparrow.CoreObjects
                         StrMan.ExpVar (sFilename).Replace ("\"", "") + "\"";
 
                     p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                    p.StartInfo.FileName = Path.Combine(Environment.GetEnvironmentVariable("windir"),Paths.DOT_NET_1_FOLDER + @"\InstallUtil.exe");
+                    p.StartInfo.FileName = Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("windir"), Paths.DOT_NET_1_FOLDER), "InstallUtil.exe");
                     if (!File.Exists(p.StartInfo.FileName))
                         throw new ApplicationException(Messages.DOT_NET_1_NOT_INSTALLED);
                     p.Start();
@@ -302,7 +302,7 @@ namespace Sage.Install.Sparrow.CoreObjects
 
                     // Start the process.
                     p.StartInfo.Arguments = "/u /LogFile=  \"" + filename + "\"";
-                    p.StartInfo.FileName = Path.Combine(Environment.GetEnvironmentVariable("windir"), Paths.DOT_NET_1_FOLDER + @"\InstallUtil.exe");
+                    p.StartInfo.FileName = Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("windir"), Paths.DOT_NET_1_FOLDER), "InstallUtil.exe");
                     p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     if (!File.Exists(p.StartInfo.FileName))
                         throw new ApplicationException(Messages.DOT_NET_1_NOT_INSTALLED);

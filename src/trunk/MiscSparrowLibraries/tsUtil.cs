@@ -265,7 +265,7 @@ namespace Sage.Install.Sparrow.Libraries
             {
                 try
                 {
-                    return Directory.GetParent(Path.GetDirectoryName(SharedDirectory)).ToString() + @"\";
+                    return Directory.GetParent(Path.GetDirectoryName(SharedDirectory)).ToString() + Path.DirectorySeparatorChar;
                 }
                 catch { return ""; }
             }
@@ -325,8 +325,8 @@ namespace Sage.Install.Sparrow.Libraries
             try
             {
                 string sRetVal = inString;
-                if (0 < inString.Length && inString.Substring(inString.Length - 1, 1) != @"\")
-                    sRetVal = sRetVal + @"\";
+                if (0 < inString.Length && inString[inString.Length - 1] != Path.DirectorySeparatorChar)
+                    sRetVal = sRetVal + Path.DirectorySeparatorChar;
                 return sRetVal;
             }
             catch (Exception ex)
