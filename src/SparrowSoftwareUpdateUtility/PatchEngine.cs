@@ -181,12 +181,28 @@ namespace Sage.Install.Sparrow
 			catch(Exception ex)
 			{
 				progressForm.Hide();
+				status = UPDATE_STATUS.update_failed;
  				 
 				logger.AddLogEntry(ex.Message + "\n\nView the installation log to view specific issues encountered.", ENTRY_TYPE.GENERAL_ERROR, Messages.ERROR_CAPTION);
 				while(ex != null)
 				{
 					logger.AddLogEntry("EXCEPTION: " + ex.Message, ENTRY_TYPE.FATAL_EXCEPTION);
 					ex = ex.InnerException;
+				}
+
+				// Files may have changed once the backup is done: restore them...
+				if(currentStage > PATCH_STAGE.BACKINGUP_FILES)
+				{
+					currentStage = PATCH_STAGE.ROLLING_BACK;
+					logger.AddLogEntry("STAGE STARTED: " + PATCH_STAGE.ROLLING_BACK.ToString(), ENTRY_TYPE.STANDARD_MESSAGE); 
+					try
+					{
+						RollBack();
+					}
+					catch
+					{
+						// RollBack() has logged its failure...
+					}
 				}
 
 				if(patch != null)

@@ -1,9 +1,11 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security;
+using System.Windows.Forms;
 using System.Xml;
 using Microsoft.CSharp;
 using Xunit;
@@ -142,6 +144,81 @@ namespace Sage.Install.Sparrow.Tests
 					throw new TimeoutException("The utility did not end.");
 				}
 				return process.ExitCode;
+			}
+		}
+
+		/// <summary>
+		/// Runs the engine in this process, the manifest beside the exe, in the default dialog mode
+		/// (or the manifest's SilentMode). A timer answers each dialog the engine shows, in turn;
+		/// returns the dialogs' titles.
+		/// </summary>
+		public List<string> RunInProcess(params Action<Form>[] answers)
+		{
+			string sBin = AppDomain.CurrentDomain.BaseDirectory;
+			string sManifest = Path.Combine(sBin, "PatchManifest.xml");
+			File.Copy(Path.Combine(Root, "PatchManifest.xml"), sManifest, true);
+			Environment.SetEnvironmentVariable("STUB_LOG", StubLog);
+			if (!Environment.GetEnvironmentVariable("PATH").StartsWith(Path.Combine(sBin, "stubs")))
+				Environment.SetEnvironmentVariable("PATH", Path.Combine(sBin, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+
+			List<string> titles = new List<string>();
+			Form current = null;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate
+			{
+				// A dialog still open is answered again (its answer did not close it yet)...
+				if (current == null || !current.Visible)
+				{
+					current = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+					if (current == null)
+						return;
+					titles.Add(current.Text);
+				}
+				if (titles.Count <= answers.Length)
+					answers[titles.Count - 1](current);
+				else
+					current.Close();
+			};
+			timer.Start();
+			try
+			{
+				new PatchEngine();
+			}
+			finally
+			{
+				timer.Stop();
+				File.Delete(sManifest);
+			}
+			return titles;
+		}
+
+		/// <summary>An answer: clicks the dialog's button of that text.</summary>
+		public static Action<Form> Click(string sButton)
+		{
+			return delegate(Form form)
+			{
+				Controls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == sButton).PerformClick();
+			};
+		}
+
+		/// <summary>An answer: types the text into the dialog's text box and clicks OK.</summary>
+		public static Action<Form> Type(string sText)
+		{
+			return delegate(Form form)
+			{
+				Controls(form).OfType<TextBox>().First().Text = sText;
+				Click("OK")(form);
+			};
+		}
+
+		public static IEnumerable<Control> Controls(Control parent)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				yield return control;
+				foreach (Control child in Controls(control))
+					yield return child;
 			}
 		}
 
