@@ -10,7 +10,8 @@ namespace Sage.Install.Sparrow.Tests
 		{
 			PatchRun run = new PatchRun();
 			File.WriteAllText(Path.Combine(run.Source, "readme.txt"), "new");
-			run.Manifest(PatchRun.LocalFile("readme.txt", ""));
+			run.Manifest(PatchRun.LocalFile("readme.txt", "")
+				+ "<File SourceFile=\"PatchLog.xsl\" SourceFolder=\"Files.Support\" TargetFile=\"PatchLog.xsl\" TargetFolder=\"{App}\" BackupFolder=\"TP\"><SourceType>EMBEDDED</SourceType></File>");
 			byte[] oldLib = File.ReadAllBytes(Path.Combine(run.App, "Lib.dll"));
 
 			Assert.Equal(0, run.Start("/S:AD"));
@@ -20,6 +21,8 @@ namespace Sage.Install.Sparrow.Tests
 			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.PatchFolder, "Backups/TP/Lib.dll")));
 			Assert.Equal(File.ReadAllBytes(Path.Combine(run.Source, "Lib.dll")), File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
 			Assert.Equal("new", run.Text("App/readme.txt"));
+			Assert.Equal(run.Text("Patch/PatchLog.xsl"), run.Text("Patch/Updates/TP/PatchLog.xsl"));
+			Assert.Equal(run.Text("Patch/PatchLog.xsl"), run.Text("App/PatchLog.xsl"));
 			Assert.Contains("Version:9.5.1", run.Text("Patch/Test Patch MANIFEST.txt"));
 			Assert.True(File.Exists(Path.Combine(run.PatchFolder, "PatchManifest.xsl")));
 			Assert.True(File.Exists(Path.Combine(run.PatchFolder, "PatchLog.xsl")));
