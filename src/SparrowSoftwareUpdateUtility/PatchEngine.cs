@@ -1498,6 +1498,8 @@ namespace Sage.Install.Sparrow
 		{
 			try
 			{
+				Publish depObj = new Publish();
+
 				foreach (Product product in patch.Products) 
 				{
 					if(product.Found)
@@ -1510,7 +1512,7 @@ namespace Sage.Install.Sparrow
 							{
 								progressForm.IncrementProgress (Sage.Install.Sparrow.Resources.Progress.STAGE_INSTALLING_GAC_FILES, string.Format(Sage.Install.Sparrow.Resources.Progress.ACTION_INSTALLING_GAC_FILE, file.Target()));
 								logger.AddLogEntry("Installing file in GAC: " + file.Target());
-								new Publish().GacInstall (StrMan.ExpVar(file.Target()));
+								depObj.GacInstall (StrMan.ExpVar(file.Target()));
 							}
 						}
 					}
@@ -1531,6 +1533,8 @@ namespace Sage.Install.Sparrow
 		{
 			try
 			{
+				Publish depObj = new Publish();
+
 				foreach (Product product in patch.Products) 
 				{
 					if(product.Found)
@@ -1546,7 +1550,7 @@ namespace Sage.Install.Sparrow
 
 								try
 								{								
-									new Publish().RegisterAssembly (StrMan.ExpVar(file.Target()));
+									depObj.RegisterAssembly (StrMan.ExpVar(file.Target()));
 								}
 								catch(Exception ex)
 								{

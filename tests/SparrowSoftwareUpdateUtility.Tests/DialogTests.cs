@@ -158,7 +158,8 @@ namespace Sage.Install.Sparrow.Tests
 		[Fact]
 		public void FailureAfterDeploymentRollsBackAndOffersTheLog()
 		{
-			PatchRun run = Run(PatchRun.LocalFile("a.txt", "GACInstall=\"true\""));
+			PatchRun run = Run("");
+			run.Manifest(PatchRun.LocalFile("a.txt", "Backup=\"true\""), sProductXml: PatchRun.MissingExternalAction);
 			byte[] oldLib = File.ReadAllBytes(Path.Combine(run.App, "Lib.dll"));
 
 			Assert.Equal(new[] { "Ready to Install Test Patch", "Update Error", "Update Error" },
@@ -167,7 +168,7 @@ namespace Sage.Install.Sparrow.Tests
 			Assert.Equal("old a", run.Text("App/a.txt"));
 			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
 			string sLog = run.Log();
-			Assert.Contains("Exception Caught in RegisterGACFiles()", sLog);
+			Assert.Contains("EXCEPTION: An error occurred while launching the external actions.", sLog);
 			Assert.Contains("STAGE STARTED: ROLLING_BACK", sLog);
 			for (int i = 0; i < 50 && !File.Exists(run.StubLog); i++)
 				Thread.Sleep(100);

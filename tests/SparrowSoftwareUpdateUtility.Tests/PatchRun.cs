@@ -78,6 +78,9 @@ namespace Sage.Install.Sparrow.Tests
 			return "<File SourceFile=\"" + sName + "\" SourceFolder=\"{Source}\" TargetFile=\"" + sName + "\" " + sAttributes + "><SourceType>LOCAL</SourceType></File>";
 		}
 
+		/// <summary>An external action whose program does not exist: the update fails after the files are deployed.</summary>
+		public const string MissingExternalAction = "<ExternalActions><ExternalAction Name=\"Missing\" ActionType=\"LAUNCH_EXE\" File=\"{Root}/missing\" Flags=\"\" Wait=\"true\" /></ExternalActions>";
+
 		/// <summary>Writes the file with an old modification time, as an installed file.</summary>
 		public static void Installed(string sFile, string sText)
 		{
@@ -135,6 +138,8 @@ namespace Sage.Install.Sparrow.Tests
 			info.UseShellExecute = false;
 			info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Root, "Registry");
 			info.EnvironmentVariables["STUB_LOG"] = StubLog;
+			info.EnvironmentVariables["STUB_SERVICES"] = Path.Combine(Root, "Services");
+			info.EnvironmentVariables["windir"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs/windir");
 			info.EnvironmentVariables["PATH"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH");
 			using (Process process = Process.Start(info))
 			{

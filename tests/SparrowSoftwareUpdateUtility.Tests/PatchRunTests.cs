@@ -33,6 +33,60 @@ namespace Sage.Install.Sparrow.Tests
 		}
 
 		[Fact]
+		public void ServicesAreStoppedReinstalledAndStartedAndRolledBack()
+		{
+			PatchRun run = new PatchRun();
+			string sServices = "<Services><Service Name=\"Alpha\" Stop=\"true\" Restart=\"true\" />"
+				+ "<Service Name=\"Beta\" FileName=\"{App}/Beta.exe\" Stop=\"true\" Restart=\"true\" UnInstall=\"true\" ReInstall=\"true\" />"
+				+ "<Service Name=\"Gamma\" Stop=\"true\" /></Services>";
+			string sBeta = Path.Combine(run.App, "Beta.exe");
+			string sInstallUtil = "InstallUtil.exe /u /LogFile= " + sBeta + "\nInstallUtil.exe /LogFile= " + sBeta + "\n";
+			File.WriteAllText(sBeta, "service");
+			Directory.CreateDirectory(Path.Combine(run.Root, "Services"));
+			File.WriteAllText(Path.Combine(run.Root, "Services/Alpha"), "Running");
+			File.WriteAllText(Path.Combine(run.Root, "Services/Beta"), "Running");
+			byte[] oldLib = File.ReadAllBytes(Path.Combine(run.App, "Lib.dll"));
+			run.Manifest("", sProductXml: sServices);
+
+			Assert.Equal(0, run.Start("/S:AD"));
+
+			string sLog = run.Succeeded();
+			Assert.Contains("Stopping Service: Alpha\nStopping Service: Beta\nSTAGE STARTED: UNINSTALL_SERVICES\nUninstalling Service: Beta", sLog);
+			Assert.Contains("Installing Service: Beta\nSTAGE STARTED: STARTING_SERVICES\nStarting Service: Alpha\nStarting Service: Beta\n", sLog);
+			Assert.DoesNotContain("Gamma", sLog);
+			Assert.Equal(sInstallUtil, File.ReadAllText(run.StubLog));
+			Assert.Equal(new[] { "Running\n", "Running\n" }, new[] { run.Text("Services/Alpha"), run.Text("Services/Beta") });
+			Assert.Equal(File.ReadAllBytes(Path.Combine(run.Source, "Lib.dll")), File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
+
+			// Again, failing after the services were started: they are rolled back and end running.
+			File.WriteAllBytes(Path.Combine(run.App, "Lib.dll"), oldLib);
+			Directory.Delete(run.PatchFolder, true);
+			run.Manifest("", sProductXml: sServices + PatchRun.MissingExternalAction);
+
+			Assert.Equal(0, run.Start("/S:AD"));
+
+			Assert.Contains("STAGE STARTED: ROLLING_BACK\nStopping service Alpha\nStopping service Beta\nUninstalling service Beta", run.Log());
+			Assert.Equal(sInstallUtil + sInstallUtil + sInstallUtil, File.ReadAllText(run.StubLog));
+			Assert.Equal(new[] { "Running\n", "Running\n" }, new[] { run.Text("Services/Alpha"), run.Text("Services/Beta") });
+			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
+		}
+
+		[Fact]
+		public void GacAndComPlusFilesArePassedToPublish()
+		{
+			PatchRun run = new PatchRun();
+			File.WriteAllText(Path.Combine(run.Source, "a.dll"), "a");
+			File.WriteAllText(Path.Combine(run.Source, "b.dll"), "b");
+			run.Manifest(PatchRun.LocalFile("a.dll", "GACInstall=\"true\"") + PatchRun.LocalFile("b.dll", "RegisterAssembly=\"true\""));
+
+			Assert.Equal(0, run.Start("/S:AD"));
+
+			run.Succeeded();
+			Assert.Equal("GacInstall " + Path.Combine(run.App, "a.dll") + "\nRegisterAssembly " + Path.Combine(run.App, "b.dll") + "\n", File.ReadAllText(run.StubLog));
+			Assert.Equal("b", run.Text("App/b.dll"));
+		}
+
+		[Fact]
 		public void MissingProductChangesNothing()
 		{
 			PatchRun run = new PatchRun();
