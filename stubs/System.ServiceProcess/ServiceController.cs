@@ -11,17 +11,12 @@ using System.Threading;
 namespace System.ServiceProcess
 {
 	/// <summary>
-	/// The states of a service.
+	/// The states of a service that the utility asks for (the framework's values: the exe holds them).
 	/// </summary>
 	public enum ServiceControllerStatus
 	{
 		Stopped = 1,
-		StartPending = 2,
-		StopPending = 3,
-		Running = 4,
-		ContinuePending = 5,
-		PausePending = 6,
-		Paused = 7
+		Running = 4
 	}
 
 	/// <summary>
@@ -31,11 +26,6 @@ namespace System.ServiceProcess
 	{
 		public TimeoutException()
 			: base("The operation has timed out.")
-		{
-		}
-
-		public TimeoutException(string message)
-			: base(message)
 		{
 		}
 	}

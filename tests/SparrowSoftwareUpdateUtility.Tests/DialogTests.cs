@@ -11,12 +11,12 @@ namespace Sage.Install.Sparrow.Tests
 	/// <summary>The paths where the update does not simply go through: refusals, dialogs, failures.</summary>
 	public class DialogTests
 	{
-		private static PatchRun Run(string sFiles, string sAttributes = "", string sPatchXml = "")
+		private static PatchRun Run(string sFiles, string sAttributes = "", string sPatchXml = "", string sProductXml = "")
 		{
 			PatchRun run = new PatchRun();
 			PatchRun.Installed(Path.Combine(run.App, "a.txt"), "old a");
 			File.WriteAllText(Path.Combine(run.Source, "a.txt"), "new a");
-			run.Manifest(PatchRun.LocalFile("a.txt", "Backup=\"true\"") + sFiles, sAttributes, sPatchXml);
+			run.Manifest(PatchRun.LocalFile("a.txt", "Backup=\"true\"") + sFiles, sAttributes, sPatchXml, sProductXml);
 			return run;
 		}
 
@@ -158,8 +158,7 @@ namespace Sage.Install.Sparrow.Tests
 		[Fact]
 		public void FailureAfterDeploymentRollsBackAndOffersTheLog()
 		{
-			PatchRun run = Run("");
-			run.Manifest(PatchRun.LocalFile("a.txt", "Backup=\"true\""), sProductXml: PatchRun.MissingExternalAction);
+			PatchRun run = Run("", sProductXml: PatchRun.MissingExternalAction);
 			byte[] oldLib = File.ReadAllBytes(Path.Combine(run.App, "Lib.dll"));
 
 			Assert.Equal(new[] { "Ready to Install Test Patch", "Update Error", "Update Error" },
