@@ -145,12 +145,18 @@ namespace Sage.Install.Sparrow.Tests
 		[Fact]
 		public void LockedTargetFileStopsTheUpdate()
 		{
-			PatchRun run = Run("", "SilentMode=\"AD\"");
+			PatchRun run = Run(PatchRun.LocalFile("b.txt", ""), "SilentMode=\"AD\"");
+			File.WriteAllText(Path.Combine(run.Source, "b.txt"), "b");
+			PatchRun.Installed(Path.Combine(run.App, "b.txt"), "b");
 
+			// b.txt, the same as its update, is open for reading elsewhere: it is still compared, and locked.
 			using (File.Open(Path.Combine(run.App, "a.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+			using (File.OpenRead(Path.Combine(run.App, "b.txt")))
 				Assert.Empty(run.RunInProcess());
 
-			Assert.Contains("The following file was locked: " + Path.Combine(run.App, "a.txt"), run.Log());
+			string sLog = run.Log();
+			Assert.Contains("The following file was locked: " + Path.Combine(run.App, "a.txt"), sLog);
+			Assert.Contains("Update file is binarily identical to existing file.  No update required for: " + Path.Combine(run.App, "b.txt"), sLog);
 			Assert.Equal("old a", run.Text("App/a.txt"));
 			Assert.False(Directory.Exists(Path.Combine(run.PatchFolder, "Backups")));
 		}

@@ -10,6 +10,7 @@ namespace Sage.Install.Sparrow.Tests
 		{
 			PatchRun run = new PatchRun();
 			File.WriteAllText(Path.Combine(run.Source, "readme.txt"), "new");
+			File.SetAttributes(Path.Combine(run.Source, "readme.txt"), FileAttributes.ReadOnly);
 			run.Manifest(PatchRun.LocalFile("readme.txt", "")
 				+ "<File SourceFile=\"PatchLog.xsl\" SourceFolder=\"Files.Support\" TargetFile=\"PatchLog.xsl\" TargetFolder=\"{App}\" BackupFolder=\"TP\"><SourceType>EMBEDDED</SourceType></File>");
 			byte[] oldLib = File.ReadAllBytes(Path.Combine(run.App, "Lib.dll"));
@@ -21,6 +22,8 @@ namespace Sage.Install.Sparrow.Tests
 			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.PatchFolder, "Backups/TP/Lib.dll")));
 			Assert.Equal(File.ReadAllBytes(Path.Combine(run.Source, "Lib.dll")), File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
 			Assert.Equal("new", run.Text("App/readme.txt"));
+			Assert.Equal(FileAttributes.ReadOnly, File.GetAttributes(Path.Combine(run.Source, "readme.txt")) & FileAttributes.ReadOnly);
+			Assert.NotEqual(FileAttributes.ReadOnly, File.GetAttributes(Path.Combine(run.App, "readme.txt")) & FileAttributes.ReadOnly);
 			Assert.Equal(run.Text("Patch/PatchLog.xsl"), run.Text("Patch/Updates/TP/PatchLog.xsl"));
 			Assert.Equal(run.Text("Patch/PatchLog.xsl"), run.Text("App/PatchLog.xsl"));
 			Assert.Contains("Version:9.5.1", run.Text("Patch/Test Patch MANIFEST.txt"));

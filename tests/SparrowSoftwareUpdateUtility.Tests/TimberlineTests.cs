@@ -15,14 +15,26 @@ namespace Sage.Install.Sparrow.Tests
 			return run;
 		}
 
+		private static void AssertRefused(PatchRun run, string sConfigurations)
+		{
+			run.Manifest(PatchRun.LocalFile("a.txt", ""), "AppliesToConfigurations=\"" + sConfigurations + "\"");
+			Assert.Equal(0, run.Start("/S:AD"));
+			Assert.Contains("Machine is not in a valid configuration.", run.Log());
+			Assert.False(File.Exists(Path.Combine(run.App, "a.txt")));
+		}
+
 		[Fact]
 		public void ConfigurationSelectsThePatchAndItsFiles()
 		{
-			PatchRun refused = Server();
-			refused.Manifest(PatchRun.LocalFile("a.txt", ""), "AppliesToConfigurations=\"ACC_WORKSTATION_FULL\"");
-			Assert.Equal(0, refused.Start("/S:AD"));
-			Assert.Contains("Machine is not in a valid configuration.", refused.Log());
-			Assert.False(File.Exists(Path.Combine(refused.App, "a.txt")));
+			AssertRefused(Server(), "ACC_WORKSTATION_FULL");
+
+			// A server without its system folder, a full workstation without its workstation folder.
+			PatchRun noSystem = Server();
+			Directory.Delete(Path.Combine(noSystem.Root, "TSO/System"));
+			AssertRefused(noSystem, "ACC_SERVER");
+			PatchRun client = Server();
+			client.Registry(@"Software\Timberline\OfficeInstalls\Accounting\9.5", "InstallPath", client.Accounting, "InstallType", "CLIENT", "ClientType", "LOCAL");
+			AssertRefused(client, "ACC_WORKSTATION_FULL");
 
 			PatchRun run = Server();
 			run.Manifest(PatchRun.LocalFile("a.txt", "TargetFolder=\"[AccountingPath]\" AppliesToConfigurations=\"ACC_SERVER\"")
@@ -31,6 +43,12 @@ namespace Sage.Install.Sparrow.Tests
 			run.Succeeded();
 			Assert.Equal("new a", run.Text("Acc/a.txt"));
 			Assert.False(File.Exists(Path.Combine(run.App, "b.txt")));
+
+			// A patch for any machine deploys a file for this machine's configuration.
+			PatchRun any = Server();
+			any.Manifest(PatchRun.LocalFile("a.txt", "AppliesToConfigurations=\"ACC_SERVER\""));
+			Assert.Equal(0, any.Start("/S:AD"));
+			Assert.Equal("new a", any.Text("App/a.txt"));
 		}
 
 		[Fact]

@@ -70,17 +70,20 @@ namespace Sage.Install.Sparrow.Libraries
 		{
 			const int BUFFER_SIZE = 255;
 			byte[] buffer = new byte[BUFFER_SIZE];
-			int iByteCount = sRead.Read(buffer, 0, BUFFER_SIZE);
-	
-			while(iByteCount > 0)
-			{
-				sWrite.Write(buffer, 0, iByteCount);
-				iByteCount = sRead.Read(buffer, 0, BUFFER_SIZE);
-			}
 
-			sRead.Close();
-			sWrite.Flush();
-			sWrite.Close();
+			using(sRead)
+			using(sWrite)
+			{
+				int iByteCount = sRead.Read(buffer, 0, BUFFER_SIZE);
+	
+				while(iByteCount > 0)
+				{
+					sWrite.Write(buffer, 0, iByteCount);
+					iByteCount = sRead.Read(buffer, 0, BUFFER_SIZE);
+				}
+
+				sWrite.Flush();
+			}
 		}
 
 	}

@@ -15,7 +15,7 @@ namespace Sage.Install.Sparrow.Libraries
 
 		public MachineConfigurationAnalyzer(string sAppliesToConfigurations)
 		{
-			if(_sAppliesToConfigurations_PatchLevelCheck == "") {_sAppliesToConfigurations_PatchLevelCheck = sAppliesToConfigurations;}
+			_sAppliesToConfigurations_PatchLevelCheck = sAppliesToConfigurations;
 
 			AppliesToConfigurations = sAppliesToConfigurations;
 		}
@@ -42,7 +42,7 @@ namespace Sage.Install.Sparrow.Libraries
 				{
 					bFound = true;
 				}
-				else if(-1 != _sAppliesToConfigurations_PatchLevelCheck.IndexOf(_sAppliesToConfigurations))
+				else if(_sAppliesToConfigurations_PatchLevelCheck == "" || -1 != _sAppliesToConfigurations_PatchLevelCheck.IndexOf(_sAppliesToConfigurations))
 				{
 					object[] myParams = new object[0];
 

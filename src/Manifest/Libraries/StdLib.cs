@@ -59,7 +59,7 @@ namespace Sage.Install.Sparrow.Libraries
 						directoryInfo.Create();
 
 					oFileInfo.CopyTo(Path.Combine(sDestinationPath, oFileInfo.Name), true);
-					File.SetAttributes(sSourcePath, oFileInfo.Attributes & ~FileAttributes.ReadOnly);
+					File.SetAttributes(Path.Combine(sDestinationPath, oFileInfo.Name), oFileInfo.Attributes & ~FileAttributes.ReadOnly);
 				}
 			}
 			catch(System.IO.FileNotFoundException e)
@@ -142,29 +142,27 @@ namespace Sage.Install.Sparrow.Libraries
 
 		public static bool DoFilesMatch(string sFile1, string sFile2)
 		{
-			bool bMatch = false;
+			bool bMatch = (sFile1 == sFile2);
 
 			try
 			{
 				if(sFile1 != sFile2)
 				{
 					int byte1, byte2;
-					FileStream fileStream1 = new FileStream(sFile1, FileMode.Open);
-					FileStream fileStream2 = new FileStream(sFile2, FileMode.Open);
-
-					if(fileStream1.Length == fileStream2.Length)
+					using(FileStream fileStream1 = new FileStream(sFile1, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+					using(FileStream fileStream2 = new FileStream(sFile2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 					{
-						do
+						if(fileStream1.Length == fileStream2.Length)
 						{
-							byte1 = fileStream1.ReadByte();
-							byte2 = fileStream2.ReadByte();
-						} while(byte1 == byte2 && byte1 != -1);
+							do
+							{
+								byte1 = fileStream1.ReadByte();
+								byte2 = fileStream2.ReadByte();
+							} while(byte1 == byte2 && byte1 != -1);
 		
-						bMatch = ((byte1 - byte2) == 0);
+							bMatch = ((byte1 - byte2) == 0);
+						}
 					}
-		
-					fileStream1.Close();
-					fileStream2.Close();
 				}
 
 				return bMatch;

@@ -198,7 +198,7 @@ namespace Sage.Install.Sparrow.Libraries
 
         public int VariableCount
         {
-            get { return StrMan.nVarMax; }
+            get { return StrMan.nVarMax + 1; }
             set { }
         }
     }

@@ -27,6 +27,9 @@ namespace Sage.Install.Sparrow.Libraries
                 HKLM_Software_Timberline_OfficeInstalls_Estimating = GetKey(@"OfficeInstalls\Estimating");
                 HKLM_Software_Timberline_TimberlineOfficeDesktop = GetKey(@"Timberline Office Desktop");
 
+                RegistryKey rkAccounting = HKLM_Software_Timberline_OfficeInstalls_Accounting;
+                RegistryKey rkEstimating = HKLM_Software_Timberline_OfficeInstalls_Estimating;
+
                 if (AccountingVersion != null)
                     HKLM_Software_Timberline_OfficeInstalls_Accounting = HKLM_Software_Timberline_OfficeInstalls_Accounting.OpenSubKey(AccountingVersion);
                 else
@@ -36,6 +39,11 @@ namespace Sage.Install.Sparrow.Libraries
                     HKLM_Software_Timberline_OfficeInstalls_Estimating = HKLM_Software_Timberline_OfficeInstalls_Estimating.OpenSubKey(EstimatingVersion);
                 else
                     HKLM_Software_Timberline_OfficeInstalls_Estimating = null;
+
+                if (rkAccounting != null)
+                    rkAccounting.Close();
+                if (rkEstimating != null)
+                    rkEstimating.Close();
 
                 if (HKLM_Software_Timberline != null)
                     bInitialized = true;
@@ -53,7 +61,7 @@ namespace Sage.Install.Sparrow.Libraries
                 try
                 {
                     string tsInstall = GetStringFromRegistryValue(HKLM_Software_Timberline_OfficeInstalls_Accounting, @"InstallType");
-                    if (tsInstall == @"SERVER" && SystemDirectory != null)
+                    if (tsInstall == @"SERVER" && SystemDirectory != "")
                         return true;
                     else
                         return false;
@@ -70,7 +78,7 @@ namespace Sage.Install.Sparrow.Libraries
                 try
                 {
                     string tsInstall = GetStringFromRegistryValue(HKLM_Software_Timberline_OfficeInstalls_Accounting, @"InstallType");
-                    if (tsInstall == @"CLIENT" && SystemDirectory != null && WorkstationSystemDirectory != null)
+                    if (tsInstall == @"CLIENT" && SystemDirectory != "" && WorkstationSystemDirectory != "")
                         return true;
                     else
                         return false;
@@ -87,7 +95,7 @@ namespace Sage.Install.Sparrow.Libraries
                 try
                 {
                     string tsType = GetStringFromRegistryValue(HKLM_Software_Timberline_OfficeInstalls_Accounting, @"ClientType");
-                    if (IsClient && (tsType == @"LOCAL") && SystemDirectory != null && WorkstationSystemDirectory != null)
+                    if (IsClient && (tsType == @"LOCAL") && SystemDirectory != "" && WorkstationSystemDirectory != "")
                         return true;
                     else
                         return false;
@@ -103,7 +111,7 @@ namespace Sage.Install.Sparrow.Libraries
                 try
                 {
                     string tsType = GetStringFromRegistryValue(HKLM_Software_Timberline_OfficeInstalls_Accounting, @"ClientType");
-                    if ((tsType == @"PARTIAL") && SystemDirectory != null && WorkstationSystemDirectory != null)
+                    if ((tsType == @"PARTIAL") && SystemDirectory != "" && WorkstationSystemDirectory != "")
                         return true;
                     else
                         return false;
@@ -149,9 +157,13 @@ namespace Sage.Install.Sparrow.Libraries
 
             string[] sArray = sSubPath.Split(new char[] { '\\' });
 
+            RegistryKey rkStart = rkCurrent;
             foreach (string sSubPage in sArray)
             {
+                RegistryKey rkParent = rkCurrent;
                 rkCurrent = rkCurrent.OpenSubKey(sSubPage);
+                if (rkParent != rkStart)
+                    rkParent.Close();
                 if (rkCurrent == null)
                     break;
             }//seach down subkeys
