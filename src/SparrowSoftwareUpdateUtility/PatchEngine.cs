@@ -510,10 +510,10 @@ namespace Sage.Install.Sparrow
 						}
 
 						if(file.SourceExists())
-							file.SourceVersion = FileVersionInfo.GetVersionInfo(sSourceFile).FileVersion;
+							file.SourceVersion = StdLib.GetVersionInfoAsString(sSourceFile);
 
 						if(file.TargetExists())
-							file.TargetVersion = FileVersionInfo.GetVersionInfo(sTargetFile).FileVersion;						
+							file.TargetVersion = StdLib.GetVersionInfoAsString(sTargetFile);						
 					}
 				}
 			}
@@ -847,13 +847,13 @@ namespace Sage.Install.Sparrow
 										
 										// To quickly check for FileUpToDate, see if the file version on the client machine is 
 										// the same as the version in the update...
-										if (file.SourceExists() && (TargetFileVersion == new Version(file.SourceVersion)))
+										if (file.SourceVersion != "" && (TargetFileVersion == new Version(file.SourceVersion)))
 										{
 											logger.AddLogEntry("Found file has same version as update file.  No update required for: " + file.Target());
 											ProductFileState |= CLIENT_MACHINE_STATE.file_is_up_to_date;
 										}
 										// Otherwise, check whether the found file is older than the update file...
-										else if(file.SourceExists() && TargetFileVersion < new Version(file.SourceVersion))
+										else if(file.SourceVersion != "" && TargetFileVersion < new Version(file.SourceVersion))
 										{
 											logger.AddLogEntry("Found file has a smaller version than the update file.  An update is required for: " + file.Target());
 											ProductFileState |= CLIENT_MACHINE_STATE.file_is_not_up_to_date;
@@ -884,8 +884,8 @@ namespace Sage.Install.Sparrow
 
 											Version v = new Version(file.MaxVersion);
 											if((v < TargetFileVersion) &&
-												((file.SourceExists() && TargetFileVersion != new Version(file.SourceVersion)) ||
-												 (!file.SourceExists())))
+												((file.SourceVersion != "" && TargetFileVersion != new Version(file.SourceVersion)) ||
+												 (file.SourceVersion == "")))
 											{
 												logger.AddLogEntry("Maximum version check failed for: " + file.Target(), ENTRY_TYPE.GENERAL_ERROR);
 												ProductFileState |= CLIENT_MACHINE_STATE.file_is_too_new;
@@ -990,11 +990,13 @@ namespace Sage.Install.Sparrow
 				}
 				else if((MachineState & CLIENT_MACHINE_STATE.file_is_too_new) == CLIENT_MACHINE_STATE.file_is_too_new)
 				{					
+					retStatus = UPDATE_STATUS.requirements_failed;
 					logger.AddLogEntry ("At least one file is too new for this update to be applied.", ENTRY_TYPE.GENERAL_ERROR);
 					logger.AddLogEntry (string.Format(Errors.ERROR_MACHINE_TOO_NEW, patch.AppliesTo), ENTRY_TYPE.GENERAL_ERROR, Messages.PATCH_WILL_NOT_BE_APPLIED);
 				}
 				else if((MachineState & CLIENT_MACHINE_STATE.file_is_missing) == CLIENT_MACHINE_STATE.file_is_missing)
 				{					
+					retStatus = UPDATE_STATUS.requirements_failed;
 					logger.AddLogEntry ("At least one file required for this update to be applied does not exist on the machine.", ENTRY_TYPE.GENERAL_ERROR);
 					logger.AddLogEntry (string.Format(Errors.ERROR_MISSING_FILES, patch.AppliesTo), ENTRY_TYPE.GENERAL_ERROR, Messages.PATCH_WILL_NOT_BE_APPLIED);
 				}
@@ -1382,7 +1384,7 @@ namespace Sage.Install.Sparrow
 
 									if(file.IgnoreDateTimeCheck == false &&	File.Exists(StrMan.ExpVar(file.Source())) && File.Exists(StrMan.ExpVar(file.Target())))
 									{
-										if(this.CountryCode == COUNTRY_CODE.en_us || file.IsCountrySpecific == false)
+										if(this.CountryCode == COUNTRY_CODE.en_us || file.IsCountrySpecific == false || !File.Exists(Path.Combine(Path.Combine(StrMan.ExpVar(file.SourceFolder), this.CountryCode.ToString()), file.SourceFile)))
 											dtFileSource_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(file.Source()));
 										else
 											dtFileSource_LastWriteTime = File.GetLastWriteTime(StrMan.ExpVar(Path.Combine(Path.Combine(StrMan.ExpVar(file.SourceFolder), this.CountryCode.ToString()), file.SourceFile)));
@@ -1777,7 +1779,7 @@ namespace Sage.Install.Sparrow
 					{
 						string SourceFilenameStripExt = pfScreenFile.TargetFile.Substring(0, pfScreenFile.TargetFile.Length - 4);
 						
-						tsScreenFile screenFile = new tsScreenFile(pfScreenFile.Target(), registry.AccountingPath, SourceFilenameStripExt);
+						tsScreenFile screenFile = new tsScreenFile(StrMan.ExpVar(pfScreenFile.Target()), registry.AccountingPath, SourceFilenameStripExt);
 						
 						if(screenFile.IsCountryCodeAustralia)
 							countryCode = COUNTRY_CODE.en_aus;

@@ -79,7 +79,10 @@ namespace Sage.Install.Sparrow.Tests
 		[Fact]
 		public void AppliedPatchAsksAgainAndGoesOnWhenSilent()
 		{
-			PatchRun run = Run("");
+			// b.txt must exist and has no version: it takes no part in the version checks.
+			PatchRun run = Run(PatchRun.LocalFile("b.txt", "MustExist=\"true\""));
+			File.WriteAllText(Path.Combine(run.Source, "b.txt"), "new b");
+			PatchRun.Installed(Path.Combine(run.App, "b.txt"), "old b");
 			Assert.Equal(0, run.Start("/S:AD"));
 			foreach (string sLog in Directory.GetFiles(run.PatchFolder, "Test Patch *.xml"))
 				File.Delete(sLog);

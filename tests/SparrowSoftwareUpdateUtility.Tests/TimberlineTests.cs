@@ -167,12 +167,15 @@ namespace Sage.Install.Sparrow.Tests
 			File.WriteAllText(Path.Combine(run.Source, "XX.scr"), sCode + "\n\n0\n0\n");
 			Directory.CreateDirectory(Path.Combine(run.Source, sCountry));
 			File.WriteAllText(Path.Combine(run.Source, sCountry, "a.txt"), sCountry);
-			run.Manifest(PatchRun.LocalFile("XX.scr", "TargetFolder=\"[AccountingPath]\"") + PatchRun.LocalFile("a.txt", "IsCountrySpecific=\"true\""));
+			PatchRun.Installed(Path.Combine(run.App, "b.txt"), "old b");
+			run.Manifest(PatchRun.LocalFile("XX.scr", "TargetFolder=\"[AccountingPath]\"") + PatchRun.LocalFile("a.txt", "IsCountrySpecific=\"true\"")
+				+ PatchRun.LocalFile("b.txt", "IsCountrySpecific=\"true\""));
 
 			Assert.Equal(0, run.Start("/S:AD"));
 
 			Assert.Contains("Country Code is set to: " + sCountry, run.Succeeded());
 			Assert.Equal(sCountry, run.Text("App/a.txt"));
+			Assert.Equal("new b", run.Text("App/b.txt"));
 		}
 
 		[Fact]
