@@ -164,23 +164,21 @@ namespace Sage.Install.Sparrow.CoreObjects
 
 				//first, write out the prettified xml (without the xsl bit)
 				XmlSerializer xmlSerializer = new XmlSerializer(typeof(Logger));
-				TextWriter tw = new StreamWriter(sFQTempFile);
-				xmlSerializer.Serialize(tw, this);
-				tw.Close();
+				using (TextWriter tw = new StreamWriter(sFQTempFile))
+					xmlSerializer.Serialize(tw, this);
 
 				//now, read that file in, and modify it to create the true log file with the xsl in it
-				TextReader tr = new StreamReader(sFQTempFile);
-				TextWriter tw2 = new StreamWriter(FQFile);
-
-				sLine = tr.ReadLine();
-				tw2.WriteLine(sLine);
-				tw2.WriteLine("<?xml-stylesheet type=\"text/xsl\" href=\"PatchLog.xsl\"?>");
-				while ((sLine = tr.ReadLine()) != null)
+				using (TextReader tr = new StreamReader(sFQTempFile))
+				using (TextWriter tw2 = new StreamWriter(FQFile))
 				{
+					sLine = tr.ReadLine();
 					tw2.WriteLine(sLine);
+					tw2.WriteLine("<?xml-stylesheet type=\"text/xsl\" href=\"PatchLog.xsl\"?>");
+					while ((sLine = tr.ReadLine()) != null)
+					{
+						tw2.WriteLine(sLine);
+					}
 				}
-				tr.Close();
-				tw2.Close();
 
 				//delete the temp file
 				File.Delete(sFQTempFile);
@@ -197,7 +195,7 @@ namespace Sage.Install.Sparrow.CoreObjects
 		public string GetNewXMLLogName(Patch patch, string toFolder)
 		{
 			System.DateTime dt = System.DateTime.Now;
-			string tempFile = string.Format(patch.Name + " {0}.xml", dt.ToString("MM-dd-yyyy-hh-mm-ss"));
+			string tempFile = string.Format(patch.Name + " {0}.xml", dt.ToString("MM-dd-yyyy-HH-mm-ss"));
 
 			return System.IO.Path.Combine(toFolder, tempFile);
 		}

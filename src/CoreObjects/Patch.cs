@@ -98,11 +98,11 @@ namespace Sage.Install.Sparrow.CoreObjects
 				try
 				{
 					XmlSerializer theSerializer = new XmlSerializer(typeof(Patch));
-					TextReader tr = new StreamReader(sFullyQualifiedPatchManifestXML);
 					XmlReaderSettings settings = new XmlReaderSettings();
 					settings.DtdProcessing = DtdProcessing.Ignore;
 					settings.XmlResolver = null;
-					return (Patch) theSerializer.Deserialize(XmlReader.Create(tr, settings));
+					using (TextReader tr = new StreamReader(sFullyQualifiedPatchManifestXML))
+						return (Patch) theSerializer.Deserialize(XmlReader.Create(tr, settings));
 				}
 				catch (Exception e)
 				{
@@ -146,26 +146,24 @@ namespace Sage.Install.Sparrow.CoreObjects
 				string sTempFile = sFullyQualifiedPatchManifestXML + ".tmp";
 
 				XmlSerializer xmlSerializer = new XmlSerializer(typeof(Patch));
-				TextWriter tw = new StreamWriter(sTempFile);
-				xmlSerializer.Serialize(tw, this);
-				tw.Close();
+				using (TextWriter tw = new StreamWriter(sTempFile))
+					xmlSerializer.Serialize(tw, this);
 
 				//now read that one back in, but this time add another line to the
 				//start of it that points to the correct xsl file
-				TextReader tr = new StreamReader(sTempFile);
-				TextWriter tw2 = new StreamWriter(sFullyQualifiedPatchManifestXML);
-
-				//first lines of the computer generated file
-				sLine = tr.ReadLine();
-				tw2.WriteLine(sLine);
-				tw2.WriteLine("<?xml-stylesheet type=\"text/xsl\" href=\"PatchManifest.xsl\"?>");
-				//append the rest of the file
-				while ((sLine = tr.ReadLine()) != null)
+				using (TextReader tr = new StreamReader(sTempFile))
+				using (TextWriter tw2 = new StreamWriter(sFullyQualifiedPatchManifestXML))
 				{
+					//first lines of the computer generated file
+					sLine = tr.ReadLine();
 					tw2.WriteLine(sLine);
+					tw2.WriteLine("<?xml-stylesheet type=\"text/xsl\" href=\"PatchManifest.xsl\"?>");
+					//append the rest of the file
+					while ((sLine = tr.ReadLine()) != null)
+					{
+						tw2.WriteLine(sLine);
+					}
 				}
-				tr.Close();
-				tw2.Close();
 
 				//cleanup
 				File.Delete(sTempFile);

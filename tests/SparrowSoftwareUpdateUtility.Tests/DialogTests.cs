@@ -177,6 +177,7 @@ namespace Sage.Install.Sparrow.Tests
 			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
 			string sLog = run.Log();
 			Assert.Contains("EXCEPTION: An error occurred while launching the external actions.", sLog);
+			Assert.DoesNotContain("Missing launched successfully", sLog);
 			Assert.Contains("STAGE STARTED: ROLLING_BACK", sLog);
 			for (int i = 0; i < 50 && !File.Exists(run.StubLog); i++)
 				Thread.Sleep(100);

@@ -33,6 +33,17 @@ namespace Sage.Install.Sparrow.Tests
 			string sLog = run.Succeeded();
 			Assert.Contains("STAGE STARTED: BACKINGUP_FILES", sLog);
 			Assert.Contains("STAGE STARTED: DEPLOYING_FILES", sLog);
+
+			// The patch folder beside the exe: the manifest read there is written there again.
+			PatchRun beside = new PatchRun();
+			beside.Manifest("");
+			string sManifest = Path.Combine(beside.Root, "PatchManifest.xml");
+			File.WriteAllText(sManifest, File.ReadAllText(sManifest).Replace(beside.PatchFolder, beside.Root));
+
+			Assert.Equal(0, beside.Start("/S:AD"));
+
+			Assert.Contains("href=\"PatchManifest.xsl\"", beside.Text("PatchManifest.xml"));
+			Assert.Equal(File.ReadAllBytes(Path.Combine(beside.Source, "Lib.dll")), File.ReadAllBytes(Path.Combine(beside.App, "Lib.dll")));
 		}
 
 		[Fact]
@@ -72,6 +83,21 @@ namespace Sage.Install.Sparrow.Tests
 			Assert.Equal(sInstallUtil + sInstallUtil + sInstallUtil, File.ReadAllText(run.StubLog));
 			Assert.Equal(new[] { "Running\n", "Running\n" }, new[] { run.Text("Services/Alpha"), run.Text("Services/Beta") });
 			Assert.Equal(oldLib, File.ReadAllBytes(Path.Combine(run.App, "Lib.dll")));
+
+			// InstallUtil failing on a service exe that does not exist fails the update, uninstalling or installing.
+			foreach (string sAction in new[] { "UnInstall", "ReInstall" })
+			{
+				PatchRun failing = new PatchRun();
+				Directory.CreateDirectory(Path.Combine(failing.Root, "Services"));
+				File.WriteAllText(Path.Combine(failing.Root, "Services/Delta"), "Running");
+				failing.Manifest("", sProductXml: "<Services><Service Name=\"Delta\" FileName=\"{App}/Delta.exe\" " + sAction + "=\"true\" /></Services>");
+
+				Assert.Equal(0, failing.Start("/S:AD"));
+
+				string sFailed = failing.Log();
+				Assert.Contains((sAction == "UnInstall" ? "Unable to uninstall" : "Unable to install") + " the service Delta: InstallUtil.exe returned 1", sFailed);
+				Assert.Contains("STAGE STARTED: ROLLING_BACK", sFailed);
+			}
 		}
 
 		[Fact]

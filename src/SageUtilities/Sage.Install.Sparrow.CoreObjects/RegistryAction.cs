@@ -151,7 +151,7 @@ namespace Sage.Install.Sparrow.CoreObjects
                 if (_sSubKey != "")
                 {
                     RegistryKey tempKey = _rBaseKey;
-                    tempKey.CreateSubKey (_sSubKey);
+                    tempKey.CreateSubKey (_sSubKey).Close ();
                 }
             }
 
@@ -174,7 +174,8 @@ namespace Sage.Install.Sparrow.CoreObjects
                     RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
                     registryKey = tempKey.OpenSubKey (_sSubKey, true);
-                    registryKey.SetValue (_sValueName, _oValueData);
+                    using (registryKey)
+                        registryKey.SetValue (_sValueName, _oValueData);
                 }
             }
 
@@ -218,7 +219,8 @@ namespace Sage.Install.Sparrow.CoreObjects
                     RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
                     registryKey = tempKey.OpenSubKey (_sSubKey, true);
-                    registryKey.DeleteValue (_sValueName);
+                    using (registryKey)
+                        registryKey.DeleteValue (_sValueName);
                 }
             }
 
@@ -246,7 +248,8 @@ namespace Sage.Install.Sparrow.CoreObjects
                     RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
                     registryKey = tempKey.OpenSubKey (_sSubKey, true);
-                    this._oValueData = registryKey.GetValue (_sValueName);
+                    using (registryKey)
+                        this._oValueData = registryKey.GetValue (_sValueName);
                 }
             }
 
@@ -269,7 +272,8 @@ namespace Sage.Install.Sparrow.CoreObjects
                     RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
                     registryKey = tempKey.OpenSubKey (_sSubKey, true);
-                    registryKey.SetValue (_sValueName, _oValueData);
+                    using (registryKey)
+                        registryKey.SetValue (_sValueName, _oValueData);
                 }
             }
 

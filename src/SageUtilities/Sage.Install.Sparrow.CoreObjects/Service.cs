@@ -274,6 +274,10 @@ namespace Sage.Install.Sparrow.CoreObjects
 
                     // Wait for the process to exit.
                     p.WaitForExit();
+                    int iExitCode = p.ExitCode;
+                    p.Close();
+                    if (0 != iExitCode)
+                        throw new ApplicationException("InstallUtil.exe returned " + iExitCode);
                     this.bHasBeenReInstalled = true;
                     this.service = FindService ();
                 }
@@ -311,6 +315,10 @@ namespace Sage.Install.Sparrow.CoreObjects
 
                     // Wait for the process to exit.
                     p.WaitForExit();
+                    int iExitCode = p.ExitCode;
+                    p.Close();
+                    if (0 != iExitCode)
+                        throw new ApplicationException("InstallUtil.exe returned " + iExitCode);
                     this.bHasBeenUnInstalled = true;
                     this.service = FindService ();
 

@@ -41,12 +41,12 @@ namespace Sage.Install.Sparrow.CoreObjects
 				{
 					this.ProcessList.AppendText(process.Name + ": " + process.FailureMessage + "\r\n");
 					this.ProcessList.AppendText("    " + process.AdviceMessage + "\r\n");
-				}
 
-				if (process.GetHandlingType() == BANNED_PROC_HANDLING.ABORT)
-					this.HandlingMessage.Text = Messages.BANNED_PROCS_HANDLING_TEXT_2;
-				else
-					this.HandlingMessage.Text = Messages.BANNED_PROCS_HANDLING_TEXT_1;
+					if (process.GetHandlingType() == BANNED_PROC_HANDLING.ABORT)
+						this.HandlingMessage.Text = Messages.BANNED_PROCS_HANDLING_TEXT_2;
+					else if (this.HandlingMessage.Text != Messages.BANNED_PROCS_HANDLING_TEXT_2)
+						this.HandlingMessage.Text = Messages.BANNED_PROCS_HANDLING_TEXT_1;
+				}
 			}
 		}
 

@@ -33,8 +33,10 @@ namespace Sage.Install.Sparrow.CoreObjects
                             {
                                 case ACTION_TYPES.LAUNCH_EXE:
                                     inLogger.AddLogEntry("Launching EXE", ENTRY_TYPE.STANDARD_MESSAGE);
-                                    bResult &= StdLib.LaunchFile(StrMan.ExpVar(a.File), a.Flags, a.Wait);
-                                    inLogger.AddLogEntry(a.Name + " launched successfully", ENTRY_TYPE.STANDARD_MESSAGE);
+                                    if(StdLib.LaunchFile(StrMan.ExpVar(a.File), a.Flags, a.Wait))
+                                        inLogger.AddLogEntry(a.Name + " launched successfully", ENTRY_TYPE.STANDARD_MESSAGE);
+                                    else
+                                        bResult = false;
                                     break;
                                 default:
                                     break;
@@ -43,8 +45,9 @@ namespace Sage.Install.Sparrow.CoreObjects
                     }
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                inLogger.AddLogEntry("Exception Caught in LaunchExternalActions() - " + Sage.Install.Sparrow.Resources.Errors.ERROR_LAUNCHING_EXTERNAL_ACTION + ": " + ex.Message, ENTRY_TYPE.FATAL_ERROR);
                 bResult = false;
             }
 
