@@ -8,8 +8,6 @@ namespace Sage.Install.Sparrow.CoreObjects
 {
 	public sealed class DialogManager
 	{
-		private static DIALOG_TYPES dt;
-
 		public DialogManager()
 		{
 		}

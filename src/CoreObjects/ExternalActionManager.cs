@@ -5,8 +5,6 @@ namespace Sage.Install.Sparrow.CoreObjects
 {
     public sealed class ExternalActionManager
     {
-        private static ACTION_TYPES at;
-
         public ExternalActionManager()
         {
         }
