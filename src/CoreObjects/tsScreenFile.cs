@@ -74,8 +74,6 @@ namespace Sage.Install.Sparrow.CoreObjects
 				sAccPath = sAccountingPath;
 			}
 
-			sScreenFile.ToLower();
-
 			if(System.IO.File.Exists(sScreenFile) && sScreenFile.ToLower().EndsWith(".scr"))
 			{
 				sFile = sScreenFile;

@@ -292,11 +292,11 @@ namespace Sage.Install.Sparrow.Libraries
 				
 					if(xRegEx.IsMatch(sFound))
 					{
-						sVersion = sFound+ (string)sArr[2];
+						sVersion = sFound+ sArr[2];
 					}
 					else if(-1 == sFound.IndexOf(sArr[1]) && -1 == sFound.IndexOf(sArr[2]))
 					{
-						sVersion = sArr[1] + (string)sArr[2];
+						sVersion = sArr[1] + sArr[2];
 					}
 					else
 					{

@@ -19,7 +19,7 @@ namespace Sage.Install.Sparrow.Libraries
 
 		public static string ExecutingAssemblyPath()
 		{
-			string	sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.ToString());
+			string	sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
 
 			if(sPath.ToLower().StartsWith(@"file:\"))
 			{
