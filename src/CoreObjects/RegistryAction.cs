@@ -150,8 +150,7 @@ namespace Sage.Install.Sparrow.CoreObjects
             {     
                 if (_sSubKey != "")
                 {
-                    RegistryKey tempKey = _rBaseKey;
-                    tempKey.CreateSubKey (_sSubKey).Close ();
+                    _rBaseKey.CreateSubKey (_sSubKey).Close ();
                 }
             }
 
@@ -171,9 +170,8 @@ namespace Sage.Install.Sparrow.CoreObjects
             {
                 if ((_sSubKey != "")&&(_sValueName != ""))
                 {
-                    RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
-                    registryKey = tempKey.OpenSubKey (_sSubKey, true);
+                    registryKey = _rBaseKey.OpenSubKey (_sSubKey, true);
                     using (registryKey)
                         registryKey.SetValue (_sValueName, _oValueData);
                 }
@@ -195,8 +193,7 @@ namespace Sage.Install.Sparrow.CoreObjects
             {
                 if (_sSubKey != "")
                 {
-                    RegistryKey tempKey = _rBaseKey;
-                    tempKey.DeleteSubKey (_sSubKey);
+                    _rBaseKey.DeleteSubKey (_sSubKey);
                 }
             }
 
@@ -216,9 +213,8 @@ namespace Sage.Install.Sparrow.CoreObjects
             {
                 if ((_sSubKey != "")&&(_sValueName != ""))
                 {
-                    RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
-                    registryKey = tempKey.OpenSubKey (_sSubKey, true);
+                    registryKey = _rBaseKey.OpenSubKey (_sSubKey, true);
                     using (registryKey)
                         registryKey.DeleteValue (_sValueName);
                 }
@@ -245,9 +241,8 @@ namespace Sage.Install.Sparrow.CoreObjects
             {
                 if ((_sSubKey != "")&&(_sValueName != ""))
                 {
-                    RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
-                    registryKey = tempKey.OpenSubKey (_sSubKey, true);
+                    registryKey = _rBaseKey.OpenSubKey (_sSubKey, true);
                     using (registryKey)
                         this._oValueData = registryKey.GetValue (_sValueName);
                 }
@@ -269,9 +264,8 @@ namespace Sage.Install.Sparrow.CoreObjects
             {
                 if ((_sSubKey != "")&&(_sValueName != ""))
                 {
-                    RegistryKey tempKey = _rBaseKey;
                     RegistryKey registryKey;
-                    registryKey = tempKey.OpenSubKey (_sSubKey, true);
+                    registryKey = _rBaseKey.OpenSubKey (_sSubKey, true);
                     using (registryKey)
                         registryKey.SetValue (_sValueName, _oValueData);
                 }

@@ -31,7 +31,7 @@ namespace Sage.Install.Sparrow.Libraries
                 //not interested in, so we try a load of stuff.
                 try
                 {
-                    sInternal = property.Name.ToString();//Create name for variable that we will fill with \ or value of the property.
+                    sInternal = property.Name;//Create name for variable that we will fill with \ or value of the property.
                     s = property.GetValue(obj, null).ToString();//If this throws an exception, s will not be assigned anything (caught and doesn't add variable)
 
                     if (sInternal != "Initialized")
@@ -57,10 +57,9 @@ namespace Sage.Install.Sparrow.Libraries
             try
             {
                 string sVarContent;
-                string sInput = sInputString;
 
                 Regex r = new Regex(@"\[[^\[\]]+\]", RegexOptions.Singleline);
-                foreach (object obj in r.Matches(sInput))
+                foreach (object obj in r.Matches(sInputString))
                 {
                     sVarContent = GetVariable(obj.ToString());
 
