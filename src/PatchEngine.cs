@@ -703,11 +703,11 @@ namespace Sage.Install.Sparrow
 
 					while(dlgRes == DialogResult.Retry)
 					{
-						frmBannedProcesses frmServices = new frmBannedProcesses(patch);
+						frmBannedProcesses frmProcesses = new frmBannedProcesses(patch);
 
 						logger.AddLogEntry("Displaying the Banned Processes Dialog", ENTRY_TYPE.STANDARD_MESSAGE);
 
-						dlgRes = frmServices.ShowDialog();
+						dlgRes = frmProcesses.ShowDialog();
 
 						logger.AddLogEntry("Dialog result = " + dlgRes.ToString(), ENTRY_TYPE.STANDARD_MESSAGE);
 
